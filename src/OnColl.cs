@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class OnColl : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+    }
+
+    private void OnTriggerEnter(Collider collision)
+    {
+        if (collision.gameObject.tag == "Projectile")
+        {
+            // Deactivating stops Projectile.Update, so the object stays where it is placed next.
+            collision.gameObject.SetActive(false);
+            collision.gameObject.transform.position = new Vector3(0,-5,0);
+            
+        }
+    }
+
+}
