@@ -46,14 +46,6 @@ GameObject[] targets = { left, right, player };
 while (SceneManager.GetActiveScene().name != "FinalScene" && Time.time < MaxTime)
 {
     Engine.Frame(0.02f);
-    if (Math.Abs(Time.time - 1) < 0.01f)
-    {
-        foreach (var hand in new[] { left, right })
-        {
-            var animator = hand.GetComponent<Animator>();
-            Console.WriteLine($"{hand.name}: Trigger {animator.GetFloat("Trigger"):0.00}, Grip {animator.GetFloat("Grip"):0.00}");
-        }
-    }
     if (Math.Abs(Time.time - HandsUpFor) < 0.01f)
     {
         left.transform.position = new Vector3(-0.3f, 0.8f, 0);

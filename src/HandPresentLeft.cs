@@ -10,8 +10,7 @@ public class HandPresentLeft : MonoBehaviour
     CapsuleCollider collider;
 
     /// <summary>
-    /// The device is looked up once here, so a left controller must already be connected when Start
-    /// runs, or devices[0] throws.
+    /// Takes the first left controller; Update looks again until one is connected.
     /// </summary>
     void Start()
     {
@@ -20,12 +19,19 @@ public class HandPresentLeft : MonoBehaviour
         InputDevices.GetDevicesWithCharacteristics(controllerCharacteristics, devices);
         collider = GetComponentInChildren<CapsuleCollider>();
 
-        targetDevice = devices[0];
+        if (devices.Count > 0)
+        {
+            targetDevice = devices[0];
+        }
     }
 
 
     void Update()
     {
+        if (!targetDevice.isValid)
+        {
+            Start();
+        }
     }
     /// <summary>
     /// Returns 0 when the value cannot be read, so the hand relaxes instead of keeping its last

@@ -11,8 +11,7 @@ public class HandPresentRight : MonoBehaviour
 	InputDevice targetDevice;
 
 	/// <summary>
-	/// The device is looked up once, so a right controller must be connected at Start, or
-	/// devices[0] throws.
+	/// Takes the first right controller; Update looks again until one is connected.
 	/// </summary>
 	void Start()
 	{
@@ -20,13 +19,20 @@ public class HandPresentRight : MonoBehaviour
 		InputDeviceCharacteristics controllerCharacteristics = InputDeviceCharacteristics.Controller | InputDeviceCharacteristics.Right;
 		InputDevices.GetDevicesWithCharacteristics(controllerCharacteristics, devices);
 
-		targetDevice = devices[0];
+		if (devices.Count > 0)
+		{
+			targetDevice = devices[0];
+		}
 	}
 
 
     // Update is called once per frame
     void Update()
 	{
+		if (!targetDevice.isValid)
+		{
+			Start();
+		}
     }
 
 	/// <summary>

@@ -129,6 +129,11 @@ public class ProjectileSpawnerController : MonoBehaviour
                 {
                     usedSpawner.Add(r);
                 }
+                // With the pool empty, the shot waits a frame at a time until a projectile comes back.
+                while (projectilePool.Count == 0)
+                {
+                    yield return null;
+                }
                 projectileSpawner[r].GetComponent<ProjectileSpawner>().Shoot(player.transform.position, GetInactiveProjectile());
                 // Reads shotDelay on each wait, so difficulty changes apply to the next shot.
                 yield return new WaitForSeconds(shotDelay);

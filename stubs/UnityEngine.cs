@@ -45,7 +45,7 @@ namespace UnityEngine
         public string name;
         public string tag = "Untagged";
         public bool activeSelf { get; private set; } = true;
-        internal bool activeInHierarchy => activeSelf && !unloaded && (transform.parent?.gameObject.activeInHierarchy ?? true);
+        internal bool activeInHierarchy => activeSelf && !unloaded;
         public Transform transform { get; }
 
         public GameObject(string name)

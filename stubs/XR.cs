@@ -24,6 +24,8 @@ namespace UnityEngine.XR
         internal InputDeviceCharacteristics characteristics;
         internal Dictionary<string, float> values;
 
+        public bool isValid => values != null;
+
         // False for a device that was never connected or a value never set.
         public bool TryGetFeatureValue(InputFeatureUsage<float> usage, out float value)
         {

@@ -88,12 +88,13 @@ public class GameTests
     [Fact]
     public void EachHandReadsTheFirstControllerOfItsSideAndZeroForAValueNeverSet()
     {
-        Connect(Left, 0.75f, 0.5f);
-        InputDevices.Connect(Controller | Right).SetFeatureValue(CommonUsages.trigger, 0.25f);
-        Connect(Left, 0.125f, 0.125f);
         var hands = new GameObject("Hands");
         var left = hands.AddComponent<HandPresentLeft>();
         var right = hands.AddComponent<HandPresentRight>();
+        Run(1);
+        Connect(Left, 0.75f, 0.5f);
+        InputDevices.Connect(Controller | Right).SetFeatureValue(CommonUsages.trigger, 0.25f);
+        Connect(Left, 0.125f, 0.125f);
         Run(1);
         Assert.Equal((0.75f, 0.5f, 0.25f, 0f), (left.GetTrigger(), left.GetGrip(), right.GetTrigger(), right.GetGrip()));
     }
@@ -229,7 +230,9 @@ public class GameTests
     [Fact]
     public void FarAndBlockedProjectilesGoBackToThePoolSoTheWavesGoOn()
     {
-        Arena(2, 20, "Spawner 0", "Spawner 1", "Spawner 2");
+        var controller = Arena(1, 20, "Spawner 0", "Spawner 1", "Spawner 2");
+        Field("min").SetValue(controller, 2);
+        Field("max").SetValue(controller, 2);
         var hand = new GameObject("Hand");
         hand.AddComponent<OnColl>();
         int fired = 0;
