@@ -49,7 +49,7 @@ public class ProjectileSpawnerController : MonoBehaviour
         {
             // Spreads the spawners over a quarter circle of radius 5 at angle (π/2)·i/Count. With
             // 4 spawners that gives 0°, 22.5°, 45° and 67.5°. Height cycles through 1, 1.5 and 2.
-            spawner.transform.position = new Vector3(5 * MathF.Cos(MathF.PI / 2 * i / projectileSpawner.Count), 1 + (i % 3) * (0.5f), 5 * MathF.Sin(MathF.PI / 2 * i / projectileSpawner.Count));
+            spawner.transform.position = new Vector3(5 * MathF.Cos(MathF.PI / 2 * i / projectileSpawner.Count), 1 + (i % 3) * 0.5f, 5 * MathF.Sin(MathF.PI / 2 * i / projectileSpawner.Count));
             i++;
         }
 
